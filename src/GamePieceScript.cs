@@ -134,6 +134,7 @@ public class GamePieceScript : MonoBehaviour {
 				if( currentSwitch )
 				{
 					currentSwitch.GetComponent<GameSwitchScript>().turnOffSwitch(gameObject);		
+					currentSwitch = null;
 				}
 				myBlockFace.GetComponent<BlockFaceScript>().disableRendering();	
 			}
