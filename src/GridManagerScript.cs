@@ -395,8 +395,8 @@ public class GridManagerScript : MonoBehaviour {
 						}
 					} else {
 						Debug.Log("DONE PROCESSIGN BLOCKS, STILL BLOCKS LEFT ON LEVEL");
-						// setGamePieceFallingDestinations always returns 0 here, so this branch
-						// always goes back to waiting for input.
+						// setGamePieceFallingDestinations sets every live piece left over a gap to
+						// fall again and counts them; with none, the game waits for input.
 						if(setGamePieceFallingDestinations()>0) {
 							Debug.Log("More blocks need to fall...");
 							currentGameState = eGameState.MOVING_PIECES;
@@ -421,6 +421,19 @@ public class GridManagerScript : MonoBehaviour {
 	
 	int setGamePieceFallingDestinations() {
 		int stateUpdates = 0;
+		
+		// A live piece with a vacant slot or an open door right below it falls again.
+		foreach(GameObject go in gamePieces) {
+			GamePieceScript.eGamePieceState state = go.GetComponent<GamePieceScript>().getCurrentState();
+			if(state!=GamePieceScript.eGamePieceState.DYING && state!=GamePieceScript.eGamePieceState.DEAD) {
+				Vector2 boardSlot = go.GetComponent<GamePieceScript>().getBoardPosition();
+				int boardSlotBelow = boardSlots[(int)boardSlot.x, (int)boardSlot.y-1];
+				if(boardSlotBelow==BOARD_SLOT_VACANT || boardSlotBelow==BOARD_SLOT_OPEN_DOOR) {
+					go.GetComponent<GamePieceScript>().setCurrentState(GamePieceScript.eGamePieceState.READY_TO_FALL);
+					stateUpdates++;
+				}
+			}
+		}
 		
 		return stateUpdates;
 	}

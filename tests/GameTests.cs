@@ -148,6 +148,18 @@ public class GameTests {
 	}
 
 	[Fact]
+	public void blocksLeftOverAGapFallAfterTheTurn() {
+		move(1, 1, 6, 1);
+		GamePieceScript b = live().Single(p => p.getGamePieceType() == GridManagerScript.LVL_GAMEPIECE_TYPE_B && p.getBoardPosition().x == 4);
+		Assert.Equal((4, 2), slot(b.getBoardPosition()));
+		Assert.Equal(new Vector3(0, -10, 0), b.transform.position);
+		move(2, 1, 3, 1);
+		Assert.Equal((4, 1), slot(b.getBoardPosition()));
+		move(6, 1, 5, 1);
+		Assert.Contains("\"Level 2\"", label());
+	}
+
+	[Fact]
 	public void switchesFlipTheDoorsWhileABlockStandsOnThem() {
 		run("key 4");
 		settle();
