@@ -75,19 +75,23 @@ public class GridManagerScript : MonoBehaviour {
 	
 	void Update() {
 
-		// The number keys load a level directly but leave currentLevel unchanged, so the restart
-		// button and level advance still use the old index.
+		// The number keys make their level the current one and load it, so the label, the restart
+		// button and level advance follow it.
 		if (Input.GetKeyUp(KeyCode.Alpha1)) {
-			loadLevel(levelFilenames[0]);
+			currentLevel = 0;
+			loadLevel(levelFilenames[currentLevel]);
 		}
 		if (Input.GetKeyUp(KeyCode.Alpha2)) {
-			loadLevel(levelFilenames[1]);
+			currentLevel = 1;
+			loadLevel(levelFilenames[currentLevel]);
 		}
 		if (Input.GetKeyUp(KeyCode.Alpha3)) {
-			loadLevel(levelFilenames[2]);
+			currentLevel = 2;
+			loadLevel(levelFilenames[currentLevel]);
 		}
 		if (Input.GetKeyUp(KeyCode.Alpha4)) {
-			loadLevel(levelFilenames[3]);
+			currentLevel = 3;
+			loadLevel(levelFilenames[currentLevel]);
 		}
 		if (Input.GetKeyUp(KeyCode.Alpha0)) {
 			currentGameState = eGameState.GAME_FINISHED;

@@ -196,6 +196,30 @@ public class GameTests {
 	}
 
 	[Fact]
+	public void levelKeysMakeTheirLevelTheCurrentOne() {
+		run("key 3");
+		settle();
+		Assert.Contains("\"Level 2\"", label());
+		move(1, 1, 2, 1);
+		run("click 700 400");
+		settle();
+		Assert.Equal((1, 1), slot(pieceAt(1, 1).getBoardPosition()));
+		Assert.Equal(GridManagerScript.LVL_GAMEPIECE_TYPE_C, pieceAt(6, 5).getGamePieceType());
+
+		run("key 4");
+		settle();
+		move(4, 1, 2, 1);
+		move(7, 1, 2, 1);
+		Assert.Equal("Texture (144, 44, 512, 512) gameFinished", Host.gui.Single());
+		run("click 400 300");
+		Assert.True(Host.quit);
+
+		Program.buildScene();
+		run("key 0");
+		Assert.Equal("Texture (144, 44, 512, 512) gameFinished", Host.gui.Single());
+	}
+
+	[Fact]
 	public void theGameMenuStopsTimeUntilEitherButton() {
 		run("click 700 500");
 		Assert.Contains(Host.gui, call => call.Contains("\"MAIN MENU\""));
