@@ -84,8 +84,6 @@ namespace UnityEngine {
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
-		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 
 		// A copy for Instantiate: the engine's own settings, and a script's public fields.
