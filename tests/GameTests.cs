@@ -43,7 +43,9 @@ public class GameTests {
 
 	static string sprite(GameObject go) { return go.GetComponent<SpriteRenderer>().sprite.name; }
 
-	static string eye(GamePieceScript p) { return sprite(p.GetComponentsInChildren<Transform>().First(t => t.gameObject.CompareTag("LeftEye")).gameObject); }
+	static GameObject leftEye(GamePieceScript p) { return p.GetComponentsInChildren<Transform>().First(t => t.gameObject.CompareTag("LeftEye")).gameObject; }
+
+	static string eye(GamePieceScript p) { return sprite(leftEye(p)); }
 
 	static string label() { return Host.gui.Single(call => call.StartsWith("Label")); }
 
@@ -245,8 +247,7 @@ public class GameTests {
 		clickSlot(1, 1);
 		run("move 240 260");
 		Assert.Equal("eyeBallLooking", eye(piece));
-		GameObject leftEye = piece.GetComponentsInChildren<Transform>().First(t => t.gameObject.CompareTag("LeftEye")).gameObject;
-		Assert.Equal(0, leftEye.transform.rotation.eulerAngles.z, 3);
+		Assert.Equal(0, leftEye(piece).transform.rotation.eulerAngles.z, 3);
 		clickSlot(1, 1);
 
 		GamePieceScript idle = pieceAt(7, 1);

@@ -51,7 +51,7 @@ namespace UnityEngine {
 
 		public static bool Button(Rect position, string text) {
 			Host.gui.Add("Button " + position + " \"" + text + "\" " + color);
-			return Host.mouseUp && position.Contains(new Vector2(Host.mouse.x, Screen.height - Host.mouse.y));
+			return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
 		}
 
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) {
