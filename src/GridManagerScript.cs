@@ -239,6 +239,12 @@ public class GridManagerScript : MonoBehaviour {
 							go.GetComponent<GamePieceScript>().setCurrentState(GamePieceScript.eGamePieceState.FALLING);
 							go.GetComponent<GamePieceScript>().setDestination(translateGamepieceBoardSlotToVector3(fallingDestinationSlot));
 							go.GetComponent<GamePieceScript>().setBoardPosition(fallingDestinationSlot);
+							
+							// A piece resting on this one was checked against it, so it checks again.
+							GameObject pieceAbove = getGamepieceAtBoardPosition(new Vector2(boardSlot.x, boardSlot.y+1));
+							if(pieceAbove) {
+								pieceAbove.GetComponent<GamePieceScript>().setCurrentState(GamePieceScript.eGamePieceState.READY_TO_FALL);
+							}
 						} else {
 							go.GetComponent<GamePieceScript>().setCurrentState(GamePieceScript.eGamePieceState.MATCHING);
 						}
@@ -445,7 +451,7 @@ public class GridManagerScript : MonoBehaviour {
 	void createGamePieceDestinations(Vector2 boardPosition) {
 		
 		//Scan left for vacancies		
-		for(int i = (int)boardPosition.x-1; i>0; i--) {
+		for(int i = (int)boardPosition.x-1; i>=0; i--) {
 			// An open door counts as passable, so the scan keeps going through it, but no
 			// destination is placed on the door slot.
 			if(boardSlots[i, (int)boardPosition.y]==BOARD_SLOT_VACANT || boardSlots[i, (int)boardPosition.y]==BOARD_SLOT_OPEN_DOOR) {

@@ -144,7 +144,14 @@ public class GameTests {
 
 	[Fact]
 	public void clearingLevelOneLoadsLevelTwo() {
-		move(1, 1, 6, 1);
+		clickSlot(1, 1);
+		clickSlot(6, 1);
+		// Level 2's B lands on the A under it while that A still falls, and follows it down before any match.
+		while (live().Length != 4 || live().Any(p => p.getCurrentState() != GamePieceScript.eGamePieceState.MATCHING)) {
+			run("wait 1");
+		}
+		Assert.Contains((4, 2), live().Select(p => slot(p.getBoardPosition())));
+		settle();
 		Assert.Contains("\"Level 1\"", label());
 		Assert.Equal(4, live().Length);
 	}
