@@ -8,6 +8,8 @@ using Xunit;
 public class GameTests {
 
 	public GameTests() {
+		// A fixed seed keeps the random blinks on the same frames in every run.
+		Random.seed = 1;
 		Program.buildScene();
 		settle();
 	}

@@ -56,6 +56,8 @@ namespace UnityEngine {
 	public static class Random {
 		static System.Random generator = new System.Random();
 
+		public static int seed { set { generator = new System.Random(value); } }
+
 		public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
 	}
 
