@@ -100,7 +100,7 @@ public class GridManagerScript : MonoBehaviour {
 		if(Input.GetMouseButtonUp(0)) {
 			Vector3 v = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			// A zero direction hits only the collider under the click point.
-			RaycastHit2D hit = Physics2D.Raycast(new Vector2(v.x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y), Vector3.zero);
+			RaycastHit2D hit = Physics2D.Raycast(new Vector2(v.x, v.y), Vector3.zero);
 			if(hit) {
 				if(hit.collider.gameObject.CompareTag("GameMenuButton")) {
 					Debug.Log("Clicked on Game Menu Button.");
@@ -117,7 +117,7 @@ public class GridManagerScript : MonoBehaviour {
 		if(currentGameState==eGameState.WAITING_ON_MOVE) {
 			if(Input.GetMouseButtonUp(0)) {
 				Vector3 v = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-				RaycastHit2D hit = Physics2D.Raycast(new Vector2(v.x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y), Vector3.zero);
+				RaycastHit2D hit = Physics2D.Raycast(new Vector2(v.x, v.y), Vector3.zero);
 				if(hit) {
 					if(hit.collider.gameObject.CompareTag("GamePiece")) {
 						
@@ -457,7 +457,7 @@ public class GridManagerScript : MonoBehaviour {
 			if(boardSlots[i, (int)boardPosition.y]==BOARD_SLOT_VACANT || boardSlots[i, (int)boardPosition.y]==BOARD_SLOT_OPEN_DOOR) {
 				if(boardSlots[i, (int)boardPosition.y]==BOARD_SLOT_VACANT) {
 					GameObject go = Instantiate(destination) as GameObject;
-					go.GetComponent<DestinationScript>().setBoardPosition(new Vector2((float)i, (int)boardPosition.y));
+					go.GetComponent<DestinationScript>().setBoardPosition(new Vector2(i, (int)boardPosition.y));
 					go.transform.position = translateGamepieceBoardSlotToVector3(go.GetComponent<DestinationScript>().getBoardPosition());
 				}
 				
@@ -477,7 +477,7 @@ public class GridManagerScript : MonoBehaviour {
 			if(boardSlots[i, (int)boardPosition.y]==BOARD_SLOT_VACANT || boardSlots[i, (int)boardPosition.y]==BOARD_SLOT_OPEN_DOOR) {
 				if(boardSlots[i, (int)boardPosition.y]==BOARD_SLOT_VACANT) {
 					GameObject go = Instantiate(destination) as GameObject;
-					go.GetComponent<DestinationScript>().setBoardPosition(new Vector2((float)i, (int)boardPosition.y));
+					go.GetComponent<DestinationScript>().setBoardPosition(new Vector2(i, (int)boardPosition.y));
 					go.transform.position = translateGamepieceBoardSlotToVector3(go.GetComponent<DestinationScript>().getBoardPosition());
 				}
 				
@@ -491,8 +491,8 @@ public class GridManagerScript : MonoBehaviour {
 	}
 	
 	Vector3 translateGamepieceBoardSlotToVector3(Vector2 boardSlot) {
-		// The multiply by 1 has no effect. For example slot (2,8) gives world (-10, 20, 0).
-		return new Vector3(topLeftBoardPosition.x+(1*(int)boardSlot.x*tileSize) , topLeftBoardPosition.y+(1*(int)boardSlot.y*tileSize), 0);
+		// For example slot (2,8) gives world (-10, 20, 0).
+		return new Vector3(topLeftBoardPosition.x+((int)boardSlot.x*tileSize) , topLeftBoardPosition.y+((int)boardSlot.y*tileSize), 0);
 	}
 	
 	GameObject getGamepieceAtBoardPosition(Vector2 testBoardPosition) {
@@ -563,28 +563,28 @@ public class GridManagerScript : MonoBehaviour {
 				if(bytes[i]==LVL_WALL) {
 					boardSlots[x, y] = BOARD_SLOT_WALL;
 					GameObject go = Instantiate(tile) as GameObject;
-					go.GetComponent<TileScript>().setBoardPosition(new Vector2((float)x, (float)y));
+					go.GetComponent<TileScript>().setBoardPosition(new Vector2(x, y));
 					go.transform.position = translateGamepieceBoardSlotToVector3(go.GetComponent<TileScript>().getBoardPosition());
 					go.GetComponent<TileScript>().makeWall();
 				} else if(bytes[i]==GridManagerScript.LVL_GAMEPIECE_TYPE_A) {
 					boardSlots[x, y] = GridManagerScript.BOARD_SLOT_GAMEPIECE;
 					GameObject go = Instantiate(gamePiece) as GameObject;
-					go.transform.position = new Vector3(topLeftBoardPosition.x+(1*x*tileSize), topLeftBoardPosition.y+(1*y*tileSize), 0);
-					go.GetComponent<GamePieceScript>().setBoardPosition(new Vector2((float)x, (float)y));
+					go.transform.position = new Vector3(topLeftBoardPosition.x+(x*tileSize), topLeftBoardPosition.y+(y*tileSize), 0);
+					go.GetComponent<GamePieceScript>().setBoardPosition(new Vector2(x, y));
 					
 					go.GetComponent<GamePieceScript>().setGamePieceType(GridManagerScript.LVL_GAMEPIECE_TYPE_A);
 				} else if(bytes[i]==GridManagerScript.LVL_GAMEPIECE_TYPE_B) {
 					boardSlots[x, y] = GridManagerScript.BOARD_SLOT_GAMEPIECE;
 					GameObject go = Instantiate(gamePiece) as GameObject;
-					go.transform.position = new Vector3(topLeftBoardPosition.x+(1*x*tileSize), topLeftBoardPosition.y+(1*y*tileSize), 0);
-					go.GetComponent<GamePieceScript>().setBoardPosition(new Vector2((float)x, (float)y));
+					go.transform.position = new Vector3(topLeftBoardPosition.x+(x*tileSize), topLeftBoardPosition.y+(y*tileSize), 0);
+					go.GetComponent<GamePieceScript>().setBoardPosition(new Vector2(x, y));
 					
 					go.GetComponent<GamePieceScript>().setGamePieceType(GridManagerScript.LVL_GAMEPIECE_TYPE_B);
 				} else if(bytes[i]==GridManagerScript.LVL_GAMEPIECE_TYPE_C) {
 					boardSlots[x, y] = GridManagerScript.BOARD_SLOT_GAMEPIECE;
 					GameObject go = Instantiate(gamePiece) as GameObject;
-					go.transform.position = new Vector3(topLeftBoardPosition.x+(1*x*tileSize), topLeftBoardPosition.y+(1*y*tileSize), 0);
-					go.GetComponent<GamePieceScript>().setBoardPosition(new Vector2((float)x, (float)y));
+					go.transform.position = new Vector3(topLeftBoardPosition.x+(x*tileSize), topLeftBoardPosition.y+(y*tileSize), 0);
+					go.GetComponent<GamePieceScript>().setBoardPosition(new Vector2(x, y));
 					
 					go.GetComponent<GamePieceScript>().setGamePieceType(GridManagerScript.LVL_GAMEPIECE_TYPE_C);
 				} else if(bytes[i]==GridManagerScript.LVL_GAMEPIECE_TYPE_SWITCH) {
@@ -592,13 +592,13 @@ public class GridManagerScript : MonoBehaviour {
 					// it.
 					boardSlots[x, y] = GridManagerScript.BOARD_SLOT_VACANT;
 					GameObject go = Instantiate(gameSwitch) as GameObject;
-					go.GetComponent<GameSwitchScript>().setBoardPosition(new Vector2((float)x, (float)y));
+					go.GetComponent<GameSwitchScript>().setBoardPosition(new Vector2(x, y));
 					go.transform.position = translateGamepieceBoardSlotToVector3(go.GetComponent<GameSwitchScript>().getBoardPosition());
 				} else if(bytes[i]==LVL_DOOR) {
 					// A door is loaded closed and acts as a wall until toggleDoors opens it.
 					boardSlots[x, y] = GridManagerScript.BOARD_SLOT_WALL;
 					GameObject go = Instantiate(door) as GameObject;
-					go.GetComponent<DoorScript>().setBoardPosition(new Vector2((float)x, (float)y));
+					go.GetComponent<DoorScript>().setBoardPosition(new Vector2(x, y));
 					go.transform.position = translateGamepieceBoardSlotToVector3(go.GetComponent<DoorScript>().getBoardPosition());
 				}
 				
@@ -608,7 +608,7 @@ public class GridManagerScript : MonoBehaviour {
 					y--;
 				}
 			} else if(bytes[i]!=10 && bytes[i]!=13) { //New Line or Carriage Return not allowed or evaluated...
-				Debug.LogError("[-->" + i + "Non-Level Char (Newline, etc.)='" + bytes[i] + "', ascii=" + (int)bytes[i] );
+				Debug.LogError("[-->" + i + "Non-Level Char (Newline, etc.)='" + bytes[i] + "', ascii=" + bytes[i] );
 			}
 		}
 	
