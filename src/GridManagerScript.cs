@@ -11,7 +11,7 @@ public class GridManagerScript : MonoBehaviour {
 	public GameObject door;
 	public Texture gameFinished;
 	
-	Vector2 topLeftBoardPosition;
+	Vector2 bottomLeftBoardPosition;
 	float tileSize = 5.0f;
 	int boardSize = 9; //9x9
 
@@ -55,7 +55,7 @@ public class GridManagerScript : MonoBehaviour {
 	void Awake() {
 		// Integer division: boardSize/2 is 4, so the board origin is (-20,-20) and slot (x,y) maps
 		// to (-20 + 5x, -20 + 5y).
-		topLeftBoardPosition = new Vector2(-boardSize/2 * tileSize, -boardSize/2 * tileSize);
+		bottomLeftBoardPosition = new Vector2(-boardSize/2 * tileSize, -boardSize/2 * tileSize);
 		boardSlots = new int[boardSize, boardSize];
 		
 		levelFilenames = new string[levelCount];
@@ -265,65 +265,50 @@ public class GridManagerScript : MonoBehaviour {
 						Debug.Log("MATCHING LOGIC");
 						Vector2 gamepieceBoardPosition = go.GetComponent<GamePieceScript>().getBoardPosition();
 						
-						// Board y grows upward, since loadLevel starts at y=8 and counts down. So
-						// "Up" at y-1 is the slot below, and "Left" at x+1 is to the right, as the
-						// log messages say.
-						Vector2 coordinatesCheckUp = new Vector2(gamepieceBoardPosition.x, gamepieceBoardPosition.y-1);
-						Vector2 coordinatesCheckDown = new Vector2(gamepieceBoardPosition.x, gamepieceBoardPosition.y+1);
-						Vector2 coordinatesCheckLeft = new Vector2(gamepieceBoardPosition.x+1, gamepieceBoardPosition.y);
-						Vector2 coordinatesCheckRight = new Vector2(gamepieceBoardPosition.x-1, gamepieceBoardPosition.y);
+						// Board y grows upward, since loadLevel starts at y=8 and counts down, so the
+						// slot below is at y-1 and the slot to the right at x+1.
+						Vector2 coordinatesCheckBelow = new Vector2(gamepieceBoardPosition.x, gamepieceBoardPosition.y-1);
+						Vector2 coordinatesCheckAbove = new Vector2(gamepieceBoardPosition.x, gamepieceBoardPosition.y+1);
+						Vector2 coordinatesCheckRight = new Vector2(gamepieceBoardPosition.x+1, gamepieceBoardPosition.y);
+						Vector2 coordinatesCheckLeft = new Vector2(gamepieceBoardPosition.x-1, gamepieceBoardPosition.y);
 						
-						GameObject matchUp = getGamepieceAtBoardPosition(coordinatesCheckUp);
-						GameObject matchDown = getGamepieceAtBoardPosition(coordinatesCheckDown);
-						GameObject matchLeft = getGamepieceAtBoardPosition(coordinatesCheckLeft);
+						GameObject matchBelow = getGamepieceAtBoardPosition(coordinatesCheckBelow);
+						GameObject matchAbove = getGamepieceAtBoardPosition(coordinatesCheckAbove);
 						GameObject matchRight = getGamepieceAtBoardPosition(coordinatesCheckRight);
+						GameObject matchLeft = getGamepieceAtBoardPosition(coordinatesCheckLeft);
 						
-						if(matchUp && matchUp.GetComponent<GamePieceScript>().getGamePieceType()==go.GetComponent<GamePieceScript>().getGamePieceType()) {
+						if(matchBelow && matchBelow.GetComponent<GamePieceScript>().getGamePieceType()==go.GetComponent<GamePieceScript>().getGamePieceType()) {
 							Debug.Log("Adjacent to gamepiece BELOW me. Destroying.");	
 														
 							//Destroy gems, mark for removal...
 							//Update board data...
-							Vector2 theirBoardPosition = matchUp.GetComponent<GamePieceScript>().getBoardPosition();
+							Vector2 theirBoardPosition = matchBelow.GetComponent<GamePieceScript>().getBoardPosition();
 							Vector2 myBoardPosition = go.GetComponent<GamePieceScript>().getBoardPosition();
 							// Both slots are freed as soon as a pair matches, so gravity in the
 							// next pass can drop pieces into them.
 							boardSlots[(int)theirBoardPosition.x, (int)theirBoardPosition.y] = BOARD_SLOT_VACANT;
 							boardSlots[(int)myBoardPosition.x, (int)myBoardPosition.y] = BOARD_SLOT_VACANT;
 							
-							matchUp.GetComponent<GamePieceScript>().flagForKill();
+							matchBelow.GetComponent<GamePieceScript>().flagForKill();
 							go.GetComponent<GamePieceScript>().flagForKill();
 						}
 						
-						if(matchDown && matchDown.GetComponent<GamePieceScript>().getGamePieceType()==go.GetComponent<GamePieceScript>().getGamePieceType()) {
+						if(matchAbove && matchAbove.GetComponent<GamePieceScript>().getGamePieceType()==go.GetComponent<GamePieceScript>().getGamePieceType()) {
 							Debug.Log("Adjacent to gamepiece ABOVE me. Destroying.");	
 							
 							//Destroy gems, mark for removal...
 							//Update board data...
-							Vector2 theirBoardPosition = matchDown.GetComponent<GamePieceScript>().getBoardPosition();
+							Vector2 theirBoardPosition = matchAbove.GetComponent<GamePieceScript>().getBoardPosition();
 							Vector2 myBoardPosition = go.GetComponent<GamePieceScript>().getBoardPosition();
 							boardSlots[(int)theirBoardPosition.x, (int)theirBoardPosition.y] = BOARD_SLOT_VACANT;
 							boardSlots[(int)myBoardPosition.x, (int)myBoardPosition.y] = BOARD_SLOT_VACANT;
 							
-							matchDown.GetComponent<GamePieceScript>().flagForKill();
-							go.GetComponent<GamePieceScript>().flagForKill();
-						}
-						
-						if(matchLeft && matchLeft.GetComponent<GamePieceScript>().getGamePieceType()==go.GetComponent<GamePieceScript>().getGamePieceType()) {
-							Debug.Log("Adjacent to gamepiece RIGHT of me. Destroying.");	
-							
-							//Destroy gems, mark for removal...
-							//Update board data...
-							Vector2 theirBoardPosition = matchLeft.GetComponent<GamePieceScript>().getBoardPosition();
-							Vector2 myBoardPosition = go.GetComponent<GamePieceScript>().getBoardPosition();
-							boardSlots[(int)theirBoardPosition.x, (int)theirBoardPosition.y] = BOARD_SLOT_VACANT;
-							boardSlots[(int)myBoardPosition.x, (int)myBoardPosition.y] = BOARD_SLOT_VACANT;
-							
-							matchLeft.GetComponent<GamePieceScript>().flagForKill();
+							matchAbove.GetComponent<GamePieceScript>().flagForKill();
 							go.GetComponent<GamePieceScript>().flagForKill();
 						}
 						
 						if(matchRight && matchRight.GetComponent<GamePieceScript>().getGamePieceType()==go.GetComponent<GamePieceScript>().getGamePieceType()) {
-							Debug.Log("Adjacent to gamepiece LEFT of me. Destroying.");	
+							Debug.Log("Adjacent to gamepiece RIGHT of me. Destroying.");	
 							
 							//Destroy gems, mark for removal...
 							//Update board data...
@@ -333,6 +318,20 @@ public class GridManagerScript : MonoBehaviour {
 							boardSlots[(int)myBoardPosition.x, (int)myBoardPosition.y] = BOARD_SLOT_VACANT;
 							
 							matchRight.GetComponent<GamePieceScript>().flagForKill();
+							go.GetComponent<GamePieceScript>().flagForKill();
+						}
+						
+						if(matchLeft && matchLeft.GetComponent<GamePieceScript>().getGamePieceType()==go.GetComponent<GamePieceScript>().getGamePieceType()) {
+							Debug.Log("Adjacent to gamepiece LEFT of me. Destroying.");	
+							
+							//Destroy gems, mark for removal...
+							//Update board data...
+							Vector2 theirBoardPosition = matchLeft.GetComponent<GamePieceScript>().getBoardPosition();
+							Vector2 myBoardPosition = go.GetComponent<GamePieceScript>().getBoardPosition();
+							boardSlots[(int)theirBoardPosition.x, (int)theirBoardPosition.y] = BOARD_SLOT_VACANT;
+							boardSlots[(int)myBoardPosition.x, (int)myBoardPosition.y] = BOARD_SLOT_VACANT;
+							
+							matchLeft.GetComponent<GamePieceScript>().flagForKill();
 							go.GetComponent<GamePieceScript>().flagForKill();
 						}
 						
@@ -492,7 +491,7 @@ public class GridManagerScript : MonoBehaviour {
 	
 	Vector3 translateGamepieceBoardSlotToVector3(Vector2 boardSlot) {
 		// For example slot (2,8) gives world (-10, 20, 0).
-		return new Vector3(topLeftBoardPosition.x+((int)boardSlot.x*tileSize) , topLeftBoardPosition.y+((int)boardSlot.y*tileSize), 0);
+		return new Vector3(bottomLeftBoardPosition.x+((int)boardSlot.x*tileSize) , bottomLeftBoardPosition.y+((int)boardSlot.y*tileSize), 0);
 	}
 	
 	GameObject getGamepieceAtBoardPosition(Vector2 testBoardPosition) {
@@ -569,21 +568,21 @@ public class GridManagerScript : MonoBehaviour {
 				} else if(bytes[i]==GridManagerScript.LVL_GAMEPIECE_TYPE_A) {
 					boardSlots[x, y] = GridManagerScript.BOARD_SLOT_GAMEPIECE;
 					GameObject go = Instantiate(gamePiece) as GameObject;
-					go.transform.position = new Vector3(topLeftBoardPosition.x+(x*tileSize), topLeftBoardPosition.y+(y*tileSize), 0);
+					go.transform.position = new Vector3(bottomLeftBoardPosition.x+(x*tileSize), bottomLeftBoardPosition.y+(y*tileSize), 0);
 					go.GetComponent<GamePieceScript>().setBoardPosition(new Vector2(x, y));
 					
 					go.GetComponent<GamePieceScript>().setGamePieceType(GridManagerScript.LVL_GAMEPIECE_TYPE_A);
 				} else if(bytes[i]==GridManagerScript.LVL_GAMEPIECE_TYPE_B) {
 					boardSlots[x, y] = GridManagerScript.BOARD_SLOT_GAMEPIECE;
 					GameObject go = Instantiate(gamePiece) as GameObject;
-					go.transform.position = new Vector3(topLeftBoardPosition.x+(x*tileSize), topLeftBoardPosition.y+(y*tileSize), 0);
+					go.transform.position = new Vector3(bottomLeftBoardPosition.x+(x*tileSize), bottomLeftBoardPosition.y+(y*tileSize), 0);
 					go.GetComponent<GamePieceScript>().setBoardPosition(new Vector2(x, y));
 					
 					go.GetComponent<GamePieceScript>().setGamePieceType(GridManagerScript.LVL_GAMEPIECE_TYPE_B);
 				} else if(bytes[i]==GridManagerScript.LVL_GAMEPIECE_TYPE_C) {
 					boardSlots[x, y] = GridManagerScript.BOARD_SLOT_GAMEPIECE;
 					GameObject go = Instantiate(gamePiece) as GameObject;
-					go.transform.position = new Vector3(topLeftBoardPosition.x+(x*tileSize), topLeftBoardPosition.y+(y*tileSize), 0);
+					go.transform.position = new Vector3(bottomLeftBoardPosition.x+(x*tileSize), bottomLeftBoardPosition.y+(y*tileSize), 0);
 					go.GetComponent<GamePieceScript>().setBoardPosition(new Vector2(x, y));
 					
 					go.GetComponent<GamePieceScript>().setGamePieceType(GridManagerScript.LVL_GAMEPIECE_TYPE_C);
